@@ -26,7 +26,7 @@ public class Activation : MonoBehaviour
     [SerializeField] private GameObject messagePnl;
     
     private readonly string secretKey = "YOUR_SECRET_KEY";
-    private readonly string phpActive = "https://activation.example/app/active_serial2.php";
+    [SerializeField] private string phpActive = "https://activation.example/app/active_serial2.php";
 
     private void Start()
     {
