@@ -69,7 +69,7 @@ public class JadvalGame : MonoBehaviour
         TMPro.TMP_InputField answerObj = EventSystem.current.currentSelectedGameObject.GetComponent<TMPro.TMP_InputField>();
         bool trueAnswerMath = false;
         RTLTextMeshPro resultObj = null;
-        var answerWin = mathVars.Find(x => x.trueAnswer == int.Parse(answer));
+        var answerWin = mathVars.Find(x => x.trueAnswer == int.Parse(answer) && x.result == answerObj.textComponent);
         if (answerWin != null && answerWin.result == answerObj.textComponent)
         {
             trueAnswerMath = answerWin.win = true;
