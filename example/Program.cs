@@ -46,8 +46,8 @@ public class Program
     {
         script = build();
         if (name == first)
-            foreach (var s in settings)
-                Set(script, s.Split('=', 2)[0], s.Split('=', 2)[^1]);
+            foreach (var setting in settings.Select(s => s.Split('=', 2)))
+                Set(script, setting[0], setting[^1]);
     };
 
     public string Do(string line)
