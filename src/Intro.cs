@@ -5,9 +5,13 @@ using UnityEngine.SceneManagement;
 
 public class Intro : MonoBehaviour
 {
+    private bool loading;
+
     private IEnumerator Start()
     {
         yield return new WaitForSeconds(14);
+        if (loading) yield break;
+        loading = true;
         var sync = SceneManager.LoadSceneAsync("ActiveApp");
         while (!sync.isDone)
         {
@@ -17,8 +21,9 @@ public class Intro : MonoBehaviour
 
     private void Update()
     {
-        if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended)
+        if (!loading && Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended)
         {
+            loading = true;
             SceneManager.LoadSceneAsync("ActiveApp");
         }
     }

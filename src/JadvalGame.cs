@@ -69,7 +69,7 @@ public class JadvalGame : MonoBehaviour
         TMPro.TMP_InputField answerObj = EventSystem.current.currentSelectedGameObject.GetComponent<TMPro.TMP_InputField>();
         bool trueAnswerMath = false;
         RTLTextMeshPro resultObj = null;
-        var answerWin = mathVars.Find(x => x.trueAnswer == int.Parse(answer) && x.result == answerObj.textComponent);
+        var answerWin = mathVars.Find(x => x.call && x.trueAnswer == int.Parse(answer) && x.result == answerObj.textComponent);
         if (answerWin != null && answerWin.result == answerObj.textComponent)
         {
             trueAnswerMath = answerWin.win = true;
@@ -90,9 +90,9 @@ public class JadvalGame : MonoBehaviour
         {
             if (m.win) continue;
             m.call = true;
-            int randomMath = UnityEngine.Random.Range(0, 2);
-            m.math.text = randomMath < 1 ? "-" : "+";
             int n = int.Parse(answerObj.text);
+            int randomMath = UnityEngine.Random.Range(n > 1 ? 0 : 1, 2);
+            m.math.text = randomMath < 1 ? "-" : "+";
             m.num2.text = UnityEngine.Random.Range(1, randomMath < 1 ? n : 100).ToString();
             int n2 = int.Parse(m.num2.OriginalText);
             m.trueAnswer = randomMath < 1 ? n - n2 : n + n2;

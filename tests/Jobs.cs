@@ -216,6 +216,7 @@ public class Jobs
         var game = new Program("JadvalGame");
         var s = game.Do("wait 5");
         Assert.Equal("95", Text(s, "timerText"));
+        Assert.Equal("\"\"", Shown(game.Do("type answer3 0"), "sum3/answer3")); // a sum not yet given takes no answer
         var num1 = "sum1/num1";
         for (int i = 1; i <= 3; i++)
         {
@@ -229,5 +230,12 @@ public class Jobs
         Assert.Equal(Text(s, "timerText"), Text(game.Do("wait 2"), "timerText"));
         s = game.Do("click ResetGame");
         Assert.Equal(("100", "\"\""), (Text(s, "timerText"), Shown(s, "sum3/answer3")));
+        var first = ((JadvalGame)game.script).mathVars[0];
+        for (int i = 0; i < 20; i++) // an answer of 1 chains no subtraction, whose answer would be below 1
+        {
+            game.Do("click ResetGame");
+            (first.num1.text, first.math.text, first.num2.text, first.trueAnswer) = ("3", "-", "2", 1);
+            Assert.Equal("+", Text(game.Do("type answer1 1"), "sum2/math"));
+        }
     }
 }
