@@ -30,17 +30,14 @@ public class GostardeGame : MonoBehaviour
 
     public void RandomQuestionNumbers()
     {
-        int randomMode = Random.Range(0, 2);
-        gameMode = randomMode > 0.5f;
+        gameMode = Random.Range(0, 2) > 0;
         foreach (TextMeshProUGUI a in alamat)
         {
             a.text = gameMode ? "+" : "-";
         }
 
-        int n1;
-        int n2;
-        n1 = Random.Range(100, 1000);
-        n2 = Random.Range(100, gameMode ? 1000 : n1);
+        int n1 = Random.Range(100, 1000);
+        int n2 = Random.Range(100, gameMode ? 1000 : n1);
         for (int i = 0; i < qScrollNumbers.Count; i++)
         {
             float nn = i < 3 ? float.Parse(n1.ToString()[i].ToString()) : float.Parse(n2.ToString()[i - 3].ToString());

@@ -70,7 +70,7 @@ public class JadvalGame : MonoBehaviour
         bool trueAnswerMath = false;
         RTLTextMeshPro resultObj = null;
         var answerWin = mathVars.Find(x => x.call && x.trueAnswer == int.Parse(answer) && x.result == answerObj.textComponent);
-        if (answerWin != null && answerWin.result == answerObj.textComponent)
+        if (answerWin != null)
         {
             trueAnswerMath = answerWin.win = true;
             resultObj = answerWin.result;
@@ -101,8 +101,8 @@ public class JadvalGame : MonoBehaviour
 
     private void CheckWinner()
     {
-        var get = mathVars.FindAll(x => !x.win);
-        win = get.Count < 1;
+        var unsolved = mathVars.FindAll(x => !x.win);
+        win = unsolved.Count < 1;
     }
 
     private void Update()

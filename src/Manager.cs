@@ -109,10 +109,10 @@ public class Manager : MonoBehaviour
     {
         result = zarb ? num1 * num2 : num1 / num2;
 
-        List<int> random = new List<int> {result, result + 1, result > 1 ? result - 1 : result + 2};
-        answer1.text = random[0].ToString();
-        answer2.text = random[1].ToString();
-        answer3.text = random[2].ToString();
+        List<int> choices = new List<int> {result, result + 1, result > 1 ? result - 1 : result + 2};
+        answer1.text = choices[0].ToString();
+        answer2.text = choices[1].ToString();
+        answer3.text = choices[2].ToString();
         
         answer1.transform.parent.SetSiblingIndex(Random.Range(0,3));
         answer3.transform.parent.SetSiblingIndex(Random.Range(0,3));
