@@ -5,8 +5,8 @@ using Xunit;
 // The engine stand-in is one per process.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job, through the example's own scenes and typed actions, reading the screen it prints.
-public class Jobs
+// Each test plays a scene through the example's typed actions and reads the screen it prints.
+public class SceneTests
 {
     // What the screen shows for the object at path, or null when it is not shown.
     static string Shown(string screen, string path)
